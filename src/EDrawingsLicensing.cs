@@ -36,6 +36,14 @@ class EDrawingsLicensing
     mLicensing.Initialize(cPrimaryProductID, GetNLSServer(), cTimeOutInSecs);
   }
 
+  /// <summary>
+  ///   The converter's bin folder
+  /// </summary>
+  public string BinPath
+  {
+    get { return mBasePath; }
+  }
+
   public int CheckOut(string iKey1)
   {
     int retval = 0;

@@ -28,7 +28,7 @@ public class EDrawingsService : IEDrawingsService
   public EDrawingsService(string iBasePath, string iModelCachePath, string iPluginsPath, string iStreamingServerUrl)
   {
     mLicensing = new EDrawingsLicensing(iBasePath);
-    mConverterPath = Path.Combine(iBasePath + "/../../converter/bin", "converter");
+    mConverterPath = Path.Combine(mLicensing.BinPath, "converter");
     mModelCachePath = Directory.CreateDirectory(iModelCachePath).FullName;
     mPluginsPath = iPluginsPath;
     mStreamingServerUrl = iStreamingServerUrl;
