@@ -23,12 +23,9 @@ class EDrawingsLicensing
   /// <param name="iBasePath">Base path from which the converter's bin folder is located</param>
   public EDrawingsLicensing(string iBasePath)
   {
-    // Get the NLS service for the dll
-
-    System.Reflection.Module thisLib = this.GetType().Module;
     // The bin folder is resolved two levels above the given base path, and both the licensing
     // library and the licenseNLS.dat lookup use it.
-    mBasePath = (string) (iBasePath + "/../../converter/bin");
+    mBasePath = iBasePath + "/../../converter/bin";
     mLicensing = new RalraVik.RalraVikWeb(mBasePath);
 
     // Force Initialization of the dll, setting the primary ID and the lifetime.
@@ -83,7 +80,7 @@ class EDrawingsLicensing
         {
           // The first line of the file wins over the default, whatever it holds; the registry is
           // read only when opening or reading the file throws.
-          mServer = (string) sr.ReadLine();
+          mServer = sr.ReadLine();
         }
       }
       catch
