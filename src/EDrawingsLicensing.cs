@@ -45,12 +45,12 @@ class EDrawingsLicensing
   {
     int retval = 0;
 
-    string unused = "";
-    int unused2 = 0;
+    string message = "";
+    int errorCode = 0;
 
     // The error code is only mapped when checkout fails; 0 means success.
-    if (mLicensing.CheckOut(cLicenseID, iKey1, iKey1, ref unused, ref unused2) == false)
-      retval = MapErrorCode(unused2);    /**   SW Error code   **/
+    if (mLicensing.CheckOut(cLicenseID, iKey1, iKey1, ref message, ref errorCode) == false)
+      retval = MapErrorCode(errorCode);    /**   SW Error code   **/
 
     return retval;
   }
