@@ -30,14 +30,14 @@ namespace RalraVikActivationEventLog
     public Feature[] GetActivatedFeatures()
     {
       List<Feature> features = new List<Feature>();
-      foreach (Event eventLog in this.Events)
+      foreach (Event eventInfo in this.Events)
       {
         // Only info events from the showlic source describe features.
-        if (string.Compare(eventLog.Type, "info", true) == 0 && string.Compare(eventLog.Source, "showlic", true) == 0)
+        if (string.Compare(eventInfo.Type, "info", true) == 0 && string.Compare(eventInfo.Source, "showlic", true) == 0)
         {
           // The message is read as name, expiration and maintenance end date separated by commas;
           // extra fields are ignored.
-          string[] eventMessage = eventLog.Message.Split(new char[] { ',' });
+          string[] eventMessage = eventInfo.Message.Split(new char[] { ',' });
           // Messages with fewer than three fields are skipped rather than failing the whole list.
           if (eventMessage.Length >= 3)
           {
